@@ -180,7 +180,8 @@ namespace Subassembly
 				{
 					throw new ApplicationException(
 						"Failed to compile assembly from source!" 
-						+ compilerResults.Errors.ToString());
+						+ Environment.NewLine + string.Join(Environment.NewLine, 
+						new System.Collections.ArrayList(compilerResults.Errors).ToArray()));
 				}   
 			}
 		}
