@@ -39,7 +39,7 @@ namespace Subassembly
 			bool needNotCompileCodes = false;
 
 			// The helper is rebuilt when missing, or when the template was written after it; a
-			// missing template with an existing helper skips both rebuild and loading.
+			// missing template with an existing helper skips the rebuild and loads the helper.
 			if (!File.Exists(proxyDllPath))
 			{
 				needNotCompileCodes = true;
@@ -58,9 +58,7 @@ namespace Subassembly
 				}
 				else
 				{
-					// Returning here leaves every method field null, so each public call below
-					// then throws NullReferenceException.
-					return;
+					// Without a template the existing helper is loaded as it is.
 				}
 			}
 			// The flag name reads inverted: true means the helper must be compiled.
@@ -116,8 +114,7 @@ namespace Subassembly
 		/// <param name="dllFile">The path of proxy dll.</param>
 		private static void InitializeMethods(string dllFile)
 		{
-			// Every load or lookup failure is swallowed, leaving the fields null; callers see the
-			// error only as a NullReferenceException on first use.
+			// A load or lookup failure is thrown on with its cause, out of the static constructor.
 			try
 			{
 				// Load assembly from a .NET 2.0 DLL.
@@ -129,8 +126,8 @@ namespace Subassembly
 
 				// Get the methods in the proxy class one by one.
 				_DrawMethod = proxyClass.GetMethod("Draw");
-				// GetMethod returns null when a name is missing or overloaded ambiguously throws,
-				// and both end in the catch or a null field.
+				// GetMethod returns null when a name is missing, and throws when it is overloaded
+				// ambiguously.
 				_GetLogicalNamesMethod = proxyClass.GetMethod("GetLogicalNames");
 				_GetInputParametersMethod = proxyClass.GetMethod("GetInputParameters");
 				_GetOutputParametersMethod = proxyClass.GetMethod("GetOutputParameters");
@@ -138,8 +135,9 @@ namespace Subassembly
 				// Create the subassembly proxy object and store into a variable.
 				_subassemblyProxy = Activator.CreateInstance(proxyClass);
 			}
-			catch (Exception)
+			catch (Exception exception)
 			{
+				throw new ApplicationException("Failed to load the proxy DLL!", exception);
 			}
 		}
 		

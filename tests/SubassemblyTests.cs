@@ -88,17 +88,17 @@ namespace Tests
 			File.SetLastWriteTime(TemplatePath, builtAt.AddMinutes(1));
 			Assert.Contains(Line("Draw"), Run("Draw").Output);
 			Assert.NotEqual(builtAt, File.GetLastWriteTime(ProxyPath));
+
+			File.SetLastWriteTime(ProxyPath, builtAt);
+			File.Delete(TemplatePath);
+			Assert.Contains(Line("Draw"), Run("Draw").Output);
+			Assert.Equal(builtAt, File.GetLastWriteTime(ProxyPath));
 		}
 
 		[Fact]
-		public void FailsWithoutTemplateOrWithOneThatDoesNotCompile()
+		public void FailsWithATemplateThatDoesNotCompile()
 		{
 			Assert.Equal(0, Run("Draw").ExitCode);
-
-			File.Delete(TemplatePath);
-			var missing = Run("Draw");
-			Assert.NotEqual(0, missing.ExitCode);
-			Assert.Contains("NullReferenceException", missing.Error);
 
 			File.WriteAllText(TemplatePath, "garbage");
 			var broken = Run("Draw");
