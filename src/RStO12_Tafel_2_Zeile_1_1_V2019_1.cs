@@ -36,13 +36,13 @@ namespace Subassembly
 				"ProxyDllTemplate.tpl");
 			
 			// Set flag of compile process to false by default.
-			bool needNotCompileCodes = false;
+			bool needCompileCodes = false;
 
 			// The helper is rebuilt when missing, or when the template was written after it; a
 			// missing template with an existing helper skips the rebuild and loads the helper.
 			if (!File.Exists(proxyDllPath))
 			{
-				needNotCompileCodes = true;
+				needCompileCodes = true;
 			}
 			else
 			{
@@ -53,7 +53,7 @@ namespace Subassembly
 					if (proxyDllWriteTime < tplWriteTime)
 					{
 						// Equal timestamps count as current, so no rebuild happens.
-						needNotCompileCodes = true;
+						needCompileCodes = true;
 					}
 				}
 				else
@@ -61,8 +61,7 @@ namespace Subassembly
 					// Without a template the existing helper is loaded as it is.
 				}
 			}
-			// The flag name reads inverted: true means the helper must be compiled.
-			if (needNotCompileCodes)
+			if (needCompileCodes)
 			{
 				// Read the template file.
 				string sourceCodes = File.ReadAllText(templateFilePath);
