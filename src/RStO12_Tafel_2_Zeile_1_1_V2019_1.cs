@@ -52,7 +52,7 @@ namespace Subassembly
 					DateTime tplWriteTime = File.GetLastWriteTime(templateFilePath);
 					if (proxyDllWriteTime < tplWriteTime)
 					{
-						// Equal timestamps count as current, so no rebuild happens.
+						// Only a newer template rebuilds; equal timestamps count as current.
 						needCompileCodes = true;
 					}
 				}
@@ -89,7 +89,7 @@ namespace Subassembly
 				if (File.Exists(proxyDllPath))
 				{
 					// The old helper is deleted before compiling, so a failed compile leaves no
-					// helper and InitializeMethods finds nothing to load.
+					// helper behind.
 					File.Delete(proxyDllPath);
 				}
 
